@@ -18,10 +18,21 @@ namespace VariationLabels.Example
     {
         private static readonly SPSite site = CreateSite();
         private static readonly SPListItem item = new SPListItem();
+        private static readonly Type fieldTypeClass;
+        private static readonly Type menuClass;
 
         private SPField field;
         private BaseFieldControl fieldControl;
         private readonly Label result = new Label();
+
+        /// <summary>The classes that fldtypes_VariationLabels.xml and Elements.xml name, read once.</summary>
+        static EditForm()
+        {
+            XElement fieldType = Deployed("XML/fldtypes_VariationLabels.xml", "FieldType");
+            fieldTypeClass = Type.GetType(fieldType.Elements().Single(f => (string)f.Attribute("Name") == "FieldTypeClass").Value, true);
+            XElement action = Deployed("FEATURES/AlteRenSiteActionsMenu/Elements.xml", "{http://schemas.microsoft.com/sharepoint/}CustomAction");
+            menuClass = Type.GetType(action.Attribute("ControlClass").Value + ", " + action.Attribute("ControlAssembly").Value, true);
+        }
 
         /// <summary>A root web whose "_VarLabelsListId" names a list of the labels in labels.txt ("id text").</summary>
         private static SPSite CreateSite()
@@ -52,10 +63,8 @@ namespace VariationLabels.Example
 
         protected override void OnInit(EventArgs e)
         {
-            XElement fieldType = Deployed("XML/fldtypes_VariationLabels.xml", "FieldType");
-            string fieldTypeClass = fieldType.Elements().Single(f => (string)f.Attribute("Name") == "FieldTypeClass").Value;
             SPFieldCollection fields = new SPFieldCollection();
-            field = (SPField)Activator.CreateInstance(Type.GetType(fieldTypeClass, true), fields, "VariationLabels", "VariationLabel");
+            field = (SPField)Activator.CreateInstance(fieldTypeClass, fields, "VariationLabels", "VariationLabel");
             field.Required = true; // as the list's field schema says: Required="TRUE"
             fields.Add(field);
             SPContext.Current = new SPContext
@@ -65,8 +74,6 @@ namespace VariationLabels.Example
                 Fields = fields
             };
 
-            XElement action = Deployed("FEATURES/AlteRenSiteActionsMenu/Elements.xml", "{http://schemas.microsoft.com/sharepoint/}CustomAction");
-            Type menuClass = Type.GetType(action.Attribute("ControlClass").Value + ", " + action.Attribute("ControlAssembly").Value, true);
             fieldControl = field.FieldRenderingControl;
             fieldControl.ControlMode = SPControlMode.Edit;
             Button save = new Button { Text = "Save" };
