@@ -30,8 +30,6 @@ namespace AlteRen.CustomFields
         /// </summary>
         protected override void CreateChildControls()
         {
-			SPSecurity.CodeToRunElevated elevatedGetVarationLabels = null;
-
             if (this.Field == null 
                 || this.ControlMode == SPControlMode.Display 
                 || this.ControlMode == SPControlMode.Invalid)
@@ -58,42 +56,38 @@ namespace AlteRen.CustomFields
 			}
 			if(!Page.IsPostBack)
 			{
-				if (elevatedGetVarationLabels == null)
+				// run the code in elevated privileges to ensure the list retrieved are always present
+				SPSecurity.RunWithElevatedPrivileges(delegate()
 				{
-					elevatedGetVarationLabels = delegate()
+					using(SPSite site = new SPSite(SPContext.Current.Site.ID))
 					{
-						using(SPSite site = new SPSite(SPContext.Current.Site.ID))
+						using(SPWeb rootWeb = site.RootWeb)
 						{
-							using(SPWeb rootWeb = site.RootWeb)
+							string listId = Convert.ToString(rootWeb.AllProperties["_VarLabelsListId"]);
+							if (string.IsNullOrEmpty(listId))
 							{
-								string listId = Convert.ToString(rootWeb.AllProperties["_VarLabelsListId"]);
-								if (string.IsNullOrEmpty(listId))
-								{
-									throw new NullReferenceException("Cannot retrieve the list id");
-								}
-								SPList varLabelsList = null;
-								// try to get the variation labels list
-								try
-								{
-									varLabelsList = rootWeb.Lists[new Guid(listId)];
-								}catch{}
-								// if variation labels doesn't exist
-								if(varLabelsList == null)
-								{
-									throw new NullReferenceException("The variation labels list doesn't exist");
-								}
+								throw new NullReferenceException("Cannot retrieve the list id");
+							}
+							SPList varLabelsList = null;
+							// try to get the variation labels list
+							try
+							{
+								varLabelsList = rootWeb.Lists[new Guid(listId)];
+							}catch{}
+							// if variation labels doesn't exist
+							if(varLabelsList == null)
+							{
+								throw new NullReferenceException("The variation labels list doesn't exist");
+							}
 
-								foreach (SPListItem item in varLabelsList.Items)
-								{
-									drpVariationLabels.Items.Add(
-										new ListItem(Convert.ToString(item["Flag Control Display Name"]), item.Title));
-								}
+							foreach (SPListItem item in varLabelsList.Items)
+							{
+								drpVariationLabels.Items.Add(
+									new ListItem(Convert.ToString(item["Flag Control Display Name"]), item.Title));
 							}
 						}
-					};
-				}
-				// run the code in elevated privileges to ensure the list retrieved are always present
-				SPSecurity.RunWithElevatedPrivileges(elevatedGetVarationLabels);
+					}
+				});
 
 			}
         }
