@@ -44,13 +44,13 @@ namespace Telrorio.CustomFields
                 return string.Empty;
             }
 
-            VariationLabelsFieldValue lookupValue = value as VariationLabelsFieldValue;
-            if (lookupValue == null)
+            VariationLabelsFieldValue fieldValue = value as VariationLabelsFieldValue;
+            if (fieldValue == null)
                 throw new ArgumentException("Invalid value.");
 
             if (Required)
             {
-                if (string.IsNullOrEmpty(lookupValue.VariationId))
+                if (string.IsNullOrEmpty(fieldValue.VariationId))
                     throw new SPFieldValidationException(
                         "A variation is required.");
             }
