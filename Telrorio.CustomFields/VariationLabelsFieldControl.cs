@@ -74,8 +74,7 @@ namespace Telrorio.CustomFields
                 }
             }
 
-            public override void 
-                Focus()
+            public override void Focus()
             {
                 EnsureChildControls();
                 if (drpVariationLabels != null)
