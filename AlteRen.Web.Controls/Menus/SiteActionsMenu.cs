@@ -17,7 +17,7 @@ namespace AlteRen.Web.Controls.Menus
                          Text = "About AlteRen",
                          ImageUrl = "/_layouts/images/lg_ICHLP.gif"
                      };
-                pMenu.Controls.Add((new MenuItemTemplate()
+                pMenu.Controls.Add(new MenuItemTemplate()
                                         {
                                             ID =
                                                 "PersonalActionsMenu.AlteRenMenu.CodePlex",
@@ -27,8 +27,8 @@ namespace AlteRen.Web.Controls.Menus
                                                 "/_layouts/images/SPGAELcodeplex.jpg",
                                             ClientOnClickNavigateUrl =
                                                 "http://projects.example/",
-                                        }));
-                pMenu.Controls.Add((new MenuItemTemplate()
+                                        });
+                pMenu.Controls.Add(new MenuItemTemplate()
                                         {
                                             ID =
                                                 "PersonalActionsMenu.AlteRenMenu.MyBlog",
@@ -38,8 +38,8 @@ namespace AlteRen.Web.Controls.Menus
                                                 "/_layouts/images/AlteRenLive.gif",
                                             ClientOnClickNavigateUrl =
                                                 "http://blog.example/",
-                                        }));
-                pMenu.Controls.Add((new MenuItemTemplate()
+                                        });
+                pMenu.Controls.Add(new MenuItemTemplate()
                                         {
                                             ID =
                                                 "PersonalActionsMenu.AlteRenMenu.Rss",
@@ -49,7 +49,7 @@ namespace AlteRen.Web.Controls.Menus
                                                 "/_layouts/images/SPGaelrss.png",
                                             ClientOnClickNavigateUrl =
                                                 "http://feeds.example/sharepoint",
-                                        }));
+                                        });
                 this.Controls.Add(pMenu);
             }
         }
